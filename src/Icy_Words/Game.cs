@@ -423,7 +423,7 @@ namespace Icy_Words
         /// Loads the encrypted word lists, a user copy in the save folder
         /// takes precedence over the one in the resources
         /// </summary>
-        private void InitializeWordList()
+        internal static void InitializeWordList()
         {
             if (WelnoRix.Debug.Enabled)
             {
@@ -437,7 +437,7 @@ namespace Icy_Words
             string FullPath = Path.Combine(Program.general.SavePath, "wordlist.dat");
             if (!File.Exists(FullPath))
             {
-                FullPath = Path.Combine(Path.Combine(ResourcePath, "Words"), "wordlist.dat");
+                FullPath = Path.Combine(Path.Combine(Program.ResourcePath, "Words"), "wordlist.dat");
             }
 
             using (StreamReader sr = new StreamReader(FullPath))
@@ -676,7 +676,9 @@ namespace Icy_Words
             // test for a landing.
             if (tmrDropBlock.Enabled)
             {
-                checkblocks();
+                // Run from the message queue rather than inside the Move event: under Mono a block
+                // moved from within its own Move event jumps back there afterwards, and lands twice
+                BeginInvoke(new MethodInvoker(checkblocks));
             }
 
             if (WelnoRix.Debug.Enabled)

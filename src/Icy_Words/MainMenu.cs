@@ -659,6 +659,8 @@ namespace Icy_Words
 
             imgTitle.Image = Program.graphic.GetGraphic("Title.png");
             imgTitle.SizeMode = PictureBoxSizeMode.AutoSize;
+            // Mono sizes an AutoSize picture only once a parent lays it out
+            imgTitle.Size = imgTitle.PreferredSize;
             imgTitle.Left = 5;
             imgTitle.Top = 5;
 
@@ -1157,6 +1159,8 @@ namespace Icy_Words
                     }
 
                     game.ShowDialog();
+                    // Mono leaves the menu disabled when the game hides itself instead of closing
+                    this.Enabled = true;
                     this.Visible = true;
 
                     StartTitleMusic();

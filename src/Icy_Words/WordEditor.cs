@@ -304,7 +304,8 @@ namespace Icy_Words
             this.lstWords.Location = new System.Drawing.Point(2, 128);
             this.lstWords.Name = "lstWords";
             this.lstWords.Size = new System.Drawing.Size(649, 94);
-            this.lstWords.Sorted = true;
+            // The bound view is sorted on Words already; Mono would sort the rows by their type name
+            this.lstWords.Sorted = false;
             this.lstWords.TabIndex = 5;
             this.lstWords.DoubleClick += new System.EventHandler(this.lstWords_DoubleClick);
             // 
@@ -379,7 +380,8 @@ namespace Icy_Words
             // WordEditor
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 14F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            // Mono measures Arial smaller than 6 x 14 and would shrink the buttons until their text is lost
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.ClientSize = new System.Drawing.Size(656, 267);
             this.Controls.Add(this.lblWait);
             this.Controls.Add(this.cmdCancel);

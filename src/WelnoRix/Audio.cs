@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 using System.Runtime.InteropServices;
-using TWords.MyClasses;
 
 namespace WelnoRix
 {
