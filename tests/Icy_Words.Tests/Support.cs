@@ -125,6 +125,18 @@ namespace Icy_Words.Tests
             return dialogs;
         }
 
+        /// <summary>
+        /// A game of the given skill, loaded as the menu shows it, with the drop timer stopped
+        /// </summary>
+        protected static Game NewGame(int skill)
+        {
+            Settings(1, 100, skill);
+            Game game = new Game();
+            game.Show();
+            Priv.Get<Timer>(game, "tmrDropBlock").Enabled = false;
+            return game;
+        }
+
         protected static void Key(Game game, Keys key)
         {
             Priv.Call(game, "Game_KeyDown", game, new KeyEventArgs(key));
