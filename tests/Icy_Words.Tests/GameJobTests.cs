@@ -14,7 +14,7 @@ namespace Icy_Words.Tests
         public void NewGameDropsBlocksAndScoresAWordMadeWithTheKeys()
         {
             MainMenu menu = StartMenu();
-            int fallen = 0, score = 0, levelBar = 0;
+            int fallen = 0, fastDrop = 0, score = 0, levelBar = 0;
             string listed = null;
             string row = null;
 
@@ -24,6 +24,8 @@ namespace Icy_Words.Tests
                 int top = master.Top;
                 Pump(1200);
                 fallen = master.Top - top;
+                Key(game, Keys.Down);
+                fastDrop = Priv.Get<Timer>(game, "tmrDropBlock").Interval;
 
                 Put(game, 0, 3, 'C');
                 Put(game, 1, 3, 'A');
@@ -36,6 +38,7 @@ namespace Icy_Words.Tests
             });
 
             Assert.True(fallen > 0);
+            Assert.Equal(1, fastDrop);
             Assert.Equal("CAT", listed);
             Assert.Equal(75, score);
             Assert.Equal(1, levelBar);

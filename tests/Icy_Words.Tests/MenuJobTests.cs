@@ -67,6 +67,7 @@ namespace Icy_Words.Tests
             }
 
             Assert.Contains(dialogs.Seen, seen => seen.StartsWith("Registration: The software could not be registered"));
+            Assert.Equal("Jane Player", Program.fileop.username);
             Assert.False(File.Exists(SaveFile("reg.dat")));
             Assert.False(Program.fileop.isRegistered);
             Assert.True(menu.Visible);

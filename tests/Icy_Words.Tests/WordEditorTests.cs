@@ -60,27 +60,42 @@ namespace Icy_Words.Tests
         }
 
         [Fact]
-        public void AddStripsDigitsRefusesOtherLengthsAndCancelAddsNothing()
+        public void AddAndModifyAskWithTheInputBoxAndCancelOffersToSaveThePendingChanges()
         {
             WordEditor editor = Editor();
-            string[] typed = { null, "a1b2", "z9qx" };
+            string[] typed = { null, "a1b2", "z9qx", "zqxa" };
             int next = 0;
+            string prefilled = null;
             Dialogs dialogs = new Dialogs(form =>
             {
-                if (form.Text != "Add Word")
+                if (form.Text == "Warning!")
+                    return Dialogs.Press(form, "No");
+                if (form.Text != "Add Word" && form.Text != "Modify Word")
                     return Dialogs.Press(form, "OK");
+                if (form.Text == "Modify Word")
+                    prefilled = Dialogs.All(form).OfType<TextBox>().Single().Text;
                 string text = typed[next++];
                 return text == null ? Dialogs.Press(form, "Cancel") : Dialogs.Type(form, text);
             });
             using (dialogs)
             {
-                for (int i = 0; i < typed.Length; i++)
+                for (int i = 0; i < 3; i++)
                     Priv.Call(editor, "cmdAdd_Click", editor, EventArgs.Empty);
+                Priv.Get<TabControl>(editor, "tabLetters").SelectedIndex = 0;
+                Priv.Get<ListBox>(editor, "lstWords").Text = "CAT";
+                Priv.Call(editor, "lstWords_DoubleClick", editor, EventArgs.Empty);
+                Assert.Equal(3, Priv.Get<int>(editor, "ChangeCount"));
+                Priv.Call(editor, "cmdCancel_Click", editor, EventArgs.Empty);
             }
 
             Assert.Contains(dialogs.Seen, seen => seen.StartsWith("Invalid Word: Please enter a word between 3 and 6 letters long."));
             Assert.True(Has(editor, "ThreeLetter", "ZQX"));
-            Assert.Equal(1, Priv.Get<int>(editor, "ChangeCount"));
+            Assert.Equal("CAT", prefilled);
+            Assert.False(Has(editor, "ThreeLetter", "CAT"));
+            Assert.True(Has(editor, "FourLetter", "ZQXA"));
+            Assert.Contains(dialogs.Seen, seen => seen.StartsWith("Warning!: There are 3 pending changes that have not been saved."));
+            Assert.False(editor.Visible);
+            Assert.False(File.Exists(SaveFile("wordlist.dat")));
         }
 
         /// <summary>
