@@ -25,6 +25,23 @@ namespace Icy_Words.Tests
             return form is MainMenu && !Application.OpenForms.OfType<Splash>().Any();
         }
 
+        /// <summary>
+        /// Runs the program and chooses Quit once the menu is up
+        /// </summary>
+        static void RunMainAndQuit(params string[] args)
+        {
+            using (new Dialogs(form =>
+            {
+                if (!MenuUp(form))
+                    return form is Splash;
+                Click((MainMenu)form, "Quit");
+                return true;
+            }))
+            {
+                RunMain(args);
+            }
+        }
+
         [Fact]
         public void StartShowsSplashThenMenuWithEightChoicesThatLightUpWithASound()
         {
@@ -67,16 +84,7 @@ namespace Icy_Words.Tests
         [Fact]
         public void QuitEndsTheProgram()
         {
-            using (new Dialogs(form =>
-            {
-                if (!MenuUp(form))
-                    return form is Splash;
-                Click((MainMenu)form, "Quit");
-                return true;
-            }))
-            {
-                RunMain();
-            }
+            RunMainAndQuit();
 
             Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), form => form is MainMenu && form.Visible);
             Assert.False(File.Exists(SaveFile("game.sav")));
@@ -85,16 +93,7 @@ namespace Icy_Words.Tests
         [Fact]
         public void DebugSwitchWritesTheTraceToTheLogFile()
         {
-            using (new Dialogs(form =>
-            {
-                if (!MenuUp(form))
-                    return form is Splash;
-                Click((MainMenu)form, "Quit");
-                return true;
-            }))
-            {
-                RunMain("/debug");
-            }
+            RunMainAndQuit("/debug");
             WelnoRix.Debug.Enabled = false;
 
             string[] trace = File.ReadAllLines(SaveFile("debug.log"));
