@@ -3892,11 +3892,11 @@ namespace Icy_Words
             }
             else if (char.IsLower(letter))
             {
-                newBlock = GetLetterFromImage(letter, Brushes.Green);
+                newBlock = GetLetterFromImage(0, y, letter, Brushes.Green);
             }
             else
             {
-                newBlock = GetLetterFromImage(letter, Brushes.Black);
+                newBlock = GetLetterFromImage(0, y, letter, Brushes.Black);
             }
 
             if (WelnoRix.Debug.Enabled)

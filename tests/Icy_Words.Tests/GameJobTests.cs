@@ -52,12 +52,14 @@ namespace Icy_Words.Tests
             bool musicBefore = false, musicPaused = true, musicAfter = false, runningPaused = true;
             string labelPaused = null;
             System.Drawing.Image letterImage = null, pausedImage = null;
+            System.Drawing.Color iceBefore = System.Drawing.Color.Empty, iceAfter = System.Drawing.Color.Empty;
 
             Play(menu, "New Game", game =>
             {
                 Put(game, 4, 9, 'Q');
                 PictureBox cell = Priv.Get<PictureBox[,]>(game, "Letter")[4, 9];
                 letterImage = cell.Image;
+                iceBefore = ((System.Drawing.Bitmap)cell.Image).GetPixel(1, 1);
                 musicBefore = Program.audio.isMusicPlaying();
 
                 Key(game, Keys.Pause);
@@ -68,6 +70,7 @@ namespace Icy_Words.Tests
 
                 Key(game, Keys.Pause);
                 musicAfter = Program.audio.isMusicPlaying() && Priv.Get<Timer>(game, "tmrDropBlock").Enabled;
+                iceAfter = ((System.Drawing.Bitmap)cell.Image).GetPixel(1, 1);
             });
 
             Assert.True(musicBefore);
@@ -76,6 +79,8 @@ namespace Icy_Words.Tests
             Assert.NotSame(letterImage, pausedImage);
             Assert.False(musicPaused);
             Assert.True(musicAfter);
+            // the letter comes back on the ice of its row in the drink
+            Assert.Equal(iceBefore, iceAfter);
         }
 
         [Fact]
