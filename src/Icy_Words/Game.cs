@@ -2477,7 +2477,8 @@ namespace Icy_Words
 
                                     if (LetterArray[ix, iy] != ' ')
                                     {
-                                        Letter[ix, iy].Image = GetLetterFromImage(ix, iy, LetterArray[ix, iy], Brushes.Black);
+                                        // MoveImageToBoard draws a lowercase wildcard in green, as when it landed
+                                        MoveImageToBoard(ix, iy, LetterArray[ix, iy]);
                                         Letter[ix, iy].Visible = true;
                                     }
                                     letterPos++;

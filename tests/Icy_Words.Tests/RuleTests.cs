@@ -215,12 +215,18 @@ namespace Icy_Words.Tests
             Priv.Set(game, "LevelWordCount", 5);
             Priv.Get<string[,]>(game, "WordsFound")[0, 0] = "hOUSE";
             Priv.Get<string[,]>(game, "WordsFound")[0, 1] = "240";
-            Across(game, 0, 3, "QX_$");
+            Across(game, 0, 3, "qX_$");
             Priv.Get<PictureBox>(game, "picMasterBlock").Location = new System.Drawing.Point(113, 150);
             string saved = Fields(game);
             Priv.Call(game, "SaveGame");
 
-            Assert.Equal(saved, Fields(Resume()));
+            Game resumed = Resume();
+            Assert.Equal(saved, Fields(resumed));
+
+            // the green wildcard is drawn green again
+            System.Drawing.Bitmap cell = (System.Drawing.Bitmap)Priv.Get<PictureBox[,]>(resumed, "Letter")[0, 3].Image;
+            System.Drawing.Bitmap green = (System.Drawing.Bitmap)Priv.Call(resumed, "GetLetterFromImage", 0, 3, 'q', System.Drawing.Brushes.Green);
+            Assert.True(Enumerable.Range(0, cell.Width * cell.Height).All(i => cell.GetPixel(i % cell.Width, i / cell.Width) == green.GetPixel(i % cell.Width, i / cell.Width)));
         }
 
         [Fact]
