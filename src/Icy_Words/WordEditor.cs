@@ -1028,6 +1028,9 @@ namespace Icy_Words
             // The count is cleared once the file is closed, so Cancel no longer asks to save.
             ChangeCount = 0;
 
+            // Show the words of the chosen letters again
+            ApplyFilter();
+
             if (Debug.Enabled) { Debug.Update("WordEditor", "SaveChanges"); }
 
             // Reload the words

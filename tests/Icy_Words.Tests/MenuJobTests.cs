@@ -80,6 +80,7 @@ namespace Icy_Words.Tests
             Click(menu, "Options");
             Assert.DoesNotContain("ZQX", Program.ThreeLetter);
             string selected = null;
+            string[] listed = null;
 
             Dialogs dialogs = new Dialogs(form =>
             {
@@ -89,6 +90,8 @@ namespace Icy_Words.Tests
                 Priv.Call(editor, "cmdAdd_Click", editor, EventArgs.Empty);
                 selected = Priv.Get<ListBox>(editor, "lstWords").Text;
                 Priv.Call(editor, "cmdSave_Click", editor, EventArgs.Empty);
+                ListBox list = Priv.Get<ListBox>(editor, "lstWords");
+                listed = list.Items.Cast<object>().Select(list.GetItemText).ToArray();
                 return Dialogs.Press(editor, "Cancel");
             });
             using (dialogs)
@@ -97,6 +100,9 @@ namespace Icy_Words.Tests
             }
 
             Assert.Equal("ZQX", selected);
+            // after the save the list still shows the X-Z tab's words
+            Assert.Contains("ZQX", listed);
+            Assert.All(listed, word => Assert.Contains(word[0], "XYZ"));
             Assert.Contains(dialogs.Seen, seen => seen.StartsWith("Status: Saved"));
             Assert.True(File.Exists(SaveFile("wordlist.dat")));
             Assert.Contains("ZQX", Program.ThreeLetter);
