@@ -1245,7 +1245,6 @@ namespace Icy_Words
             tmrDownload.Enabled = true;
 
             ShowDownloadPanel();
-            Application.DoEvents();
 
             pbDownload.Value = 0;
 
@@ -1260,6 +1259,7 @@ namespace Icy_Words
             if (Debug.Enabled)
                 Debug.Update("MainMenu", "client_DownloadFileCompleted", true);
 
+            tmrDownload.Enabled = false;
             cmdClose.Visible = false;
             cmdClose.Text = "Close";
 

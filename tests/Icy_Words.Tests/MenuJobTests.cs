@@ -206,5 +206,39 @@ namespace Icy_Words.Tests
             // the installer stand-in reports that it ran
             WaitFor(() => File.Exists(SaveFile("setup.log")), 30);
         }
+
+        [Fact]
+        public void AnUpdateThatCannotBeDownloadedEndsInTheFailureMessageAndTheMenuAfterTheRetries()
+        {
+            File.WriteAllText(SaveFile("update.dat"), Program.security.encrypt("0.6.0.0~New words~"));
+            // a folder where Setup.exe goes makes each attempt fail
+            Directory.CreateDirectory(SaveFile("Setup.exe"));
+            MainMenu menu = StartMenu();
+            Label newGame = Choice(menu, "New Game");
+            int top = newGame.Top;
+
+            // a hung download waits for ever: the watchdog ends its wait and the test fails
+            bool hung = false;
+            Timer watchdog = new Timer { Interval = 90000 };
+            watchdog.Tick += (sender, e) => { hung = true; watchdog.Stop(); Priv.Set(menu, "Downloading", false); };
+            Dialogs dialogs = new Dialogs(form => Dialogs.Press(form, Dialogs.IsMessage(form, "Update") ? "Yes" : "OK"));
+            try
+            {
+                using (dialogs)
+                {
+                    watchdog.Start();
+                    Priv.Call(menu, "imgUpdate_Click", menu, EventArgs.Empty);
+                    WaitFor(() => hung || !Priv.Get<Panel>(menu, "pnlDownload").Visible && newGame.Top == top, 120);
+                }
+            }
+            finally
+            {
+                watchdog.Dispose();
+                Directory.Delete(SaveFile("Setup.exe"));
+            }
+
+            Assert.False(hung, "the download hung");
+            Assert.Contains("Alert: The update could not be downloaded at this time.\r\nPlease try again later.", dialogs.Seen);
+        }
     }
 }
