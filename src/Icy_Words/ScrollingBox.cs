@@ -180,6 +180,9 @@ namespace Icy_Words
             LinkLabel link = sender as LinkLabel; 
 
             ProcessStartInfo sInfo = new ProcessStartInfo(linklabel[Convert.ToInt32(link.Tag)].Text);
+            // Mono looks for a file of the address's name; xdg-open hands it to the desktop's browser
+            if (Type.GetType("Mono.Runtime") != null)
+                sInfo = new ProcessStartInfo("xdg-open", sInfo.FileName);
 
             Process.Start(sInfo);
         }

@@ -176,6 +176,33 @@ namespace Icy_Words.Tests
         }
 
         [Fact]
+        public void TheAboutLinkOpensTheWebsiteInTheBrowser()
+        {
+            // the desktop's browser is a script in the tests' temporary folder (xdg-open splits its
+            // path at spaces) that writes down the address it is given
+            string folder = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            string seen = Path.Combine(folder, "browser.txt"), browser = Path.Combine(folder, "browser.sh");
+            File.Delete(seen);
+            File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > " + seen + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + browser).WaitForExit();
+            Environment.SetEnvironmentVariable("BROWSER", browser);
+            try
+            {
+                MainMenu menu = StartMenu();
+                Click(menu, "About");
+                LinkLabel website = Priv.Get<LinkLabel>(menu, "lblWebsite");
+                Priv.Call(website, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(website.Links[0]));
+
+                WaitFor(() => File.Exists(seen) && File.ReadAllText(seen).Length > 0);
+                Assert.Equal("http://www.frostylantern.example", File.ReadAllText(seen).Trim());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("BROWSER", null);
+            }
+        }
+
+        [Fact]
         public void ANewerCachedUpdateShowsTheUpdateIconAtStart()
         {
             File.WriteAllText(SaveFile("update.dat"), Program.security.encrypt("0.6.0.0~New words~"));
