@@ -75,7 +75,7 @@ namespace Icy_Words
         
         int FormWidth = 0;
         int FormHeight = 0;
-        int GameVolume = 0;
+        int GameVolume = -1;
 
         DateTime LastPBUpdate;
 

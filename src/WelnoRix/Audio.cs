@@ -35,13 +35,13 @@ namespace WelnoRix
         int sfx = -1;
         libZPlay.TStreamTime MusicPos = new libZPlay.TStreamTime();
         DateTime lastTimeVolChanged = DateTime.Now;
-        int lastVolume;
+        int lastVolume = -1;
 
         #region "Set Volume / Volume / Pos"
         public void SetVolume(int value)
         {
-            // Repeated calls with the same value are ignored. lastVolume starts at 0, so a first
-            // call with 0 is also skipped.
+            // Repeated calls with the same value are ignored. lastVolume starts at -1, so a first
+            // call with 0 still mutes.
             if (lastVolume == value)
                 return;
 
@@ -280,6 +280,8 @@ namespace WelnoRix
 
         int mediaVal;
         bool AllStreamsUsed;
+        // The buffer PlaySFX2 hands to the player, pinned while the player reads it
+        GCHandle playingBuffer;
 
         public void PlaySFX(string FileName)
         {
@@ -343,9 +345,17 @@ namespace WelnoRix
 
             // Effects play only when the master volume is above 0 and effects are switched on;
             // otherwise the call does nothing.
+            // With SND_ASYNC the player goes on reading the buffer after the call returns, so it
+            // stays pinned until the next effect replaces it.
             if (GetVolume() > 0)
                 if (SFXEnabled == true)
+                {
+                    GCHandle pinned = GCHandle.Alloc(SoundBuffer, GCHandleType.Pinned);
                     PlaySound(SoundBuffer, IntPtr.Zero, Audio.SoundFlags.SND_ASYNC | Audio.SoundFlags.SND_MEMORY);
+                    if (playingBuffer.IsAllocated)
+                        playingBuffer.Free();
+                    playingBuffer = pinned;
+                }
 
             if (Debug.Enabled)
                 Debug.Update("Audio", "PlaySFX2");

@@ -23,18 +23,22 @@ namespace WelnoRix
             key = encryptkey;
             var ue = new UnicodeEncoding();
             byte[] Key = ue.GetBytes(key);
-            fsCrypt = new FileStream(outputFile, FileMode.Create);
-            RijndaelManaged rmCrypto = new RijndaelManaged();
-            CryptoStream cs = new CryptoStream(fsCrypt, rmCrypto.CreateEncryptor(Key, Key), CryptoStreamMode.Write);
-            fsIn = new FileStream(inputFile, FileMode.Open);
-            Int32 Data;
-            while ((Data = fsIn.ReadByte()) != -1)
+            using (fsCrypt = new FileStream(outputFile, FileMode.Create))
             {
-                cs.WriteByte((Byte)Data);
+                RijndaelManaged rmCrypto = new RijndaelManaged();
+                using (CryptoStream cs = new CryptoStream(fsCrypt, rmCrypto.CreateEncryptor(Key, Key), CryptoStreamMode.Write))
+                using (fsIn = new FileStream(inputFile, FileMode.Open))
+                {
+                    Int32 Data;
+                    while ((Data = fsIn.ReadByte()) != -1)
+                    {
+                        cs.WriteByte((Byte)Data);
+                    }
+                    fsIn.Close();
+                    cs.Close();
+                    fsCrypt.Close();
+                }
             }
-            fsIn.Close();
-            cs.Close();
-            fsCrypt.Close();
         }
         private Boolean DecryptFile(String inputFile, String outputFile)
         {
@@ -49,19 +53,22 @@ namespace WelnoRix
             {
                 var ue = new UnicodeEncoding();
                 byte[] Key = ue.GetBytes(key);
-                fsCrypt = new FileStream(inputFile, FileMode.Open);
-                RijndaelManaged rmCrypto = new RijndaelManaged();
-                CryptoStream cs = new CryptoStream(fsCrypt, rmCrypto.CreateDecryptor(Key, Key), CryptoStreamMode.Read);
-                fsOut = new FileStream(outputFile, FileMode.Create);
-
-                Int32 Data;
-                while ((Data = cs.ReadByte()) != -1)
+                using (fsCrypt = new FileStream(inputFile, FileMode.Open))
                 {
-                    fsOut.WriteByte((Byte)Data);
+                    RijndaelManaged rmCrypto = new RijndaelManaged();
+                    using (CryptoStream cs = new CryptoStream(fsCrypt, rmCrypto.CreateDecryptor(Key, Key), CryptoStreamMode.Read))
+                    using (fsOut = new FileStream(outputFile, FileMode.Create))
+                    {
+                        Int32 Data;
+                        while ((Data = cs.ReadByte()) != -1)
+                        {
+                            fsOut.WriteByte((Byte)Data);
+                        }
+                        fsOut.Close();
+                        cs.Close();
+                        fsCrypt.Close();
+                    }
                 }
-                fsOut.Close();
-                cs.Close();
-                fsCrypt.Close();
             }
             catch
             {
@@ -79,8 +86,8 @@ namespace WelnoRix
             key = encryptkey;
             StreamData = null;
 
-            //Get the file size, will need it later.  The decrypted file will be smaller and unused bytes frustrated
-            //array with garbage.
+            //Get the file size, will need it later.  The decrypted file will be smaller, so the array holds
+            //unused bytes past the size returned.
 
             FileInfo fi = new FileInfo(Filename);
             long StreamLength = fi.Length;
@@ -89,16 +96,20 @@ namespace WelnoRix
             UnicodeEncoding ue = new UnicodeEncoding();
             Byte[] Key = ue.GetBytes(key);
             RijndaelManaged rmCrypto = new RijndaelManaged();
-            fsCrypt = new FileStream(Filename, FileMode.Open, FileAccess.Read);
-            CryptoStream cs = new CryptoStream(fsCrypt, rmCrypto.CreateDecryptor(Key, Key), CryptoStreamMode.Read);
-            Array.Resize(ref StreamData, (int)StreamLength);
+            int DataLength = 0, Count;
+            using (fsCrypt = new FileStream(Filename, FileMode.Open, FileAccess.Read))
+            using (CryptoStream cs = new CryptoStream(fsCrypt, rmCrypto.CreateDecryptor(Key, Key), CryptoStreamMode.Read))
+            {
+                Array.Resize(ref StreamData, (int)StreamLength);
 
-            //Read in the decrypted array and place in StreamData
-            cs.Read(StreamData, 0, (int)StreamLength);
+                //Read in the decrypted array and place in StreamData, a read at a time until the end
+                while ((Count = cs.Read(StreamData, DataLength, (int)StreamLength - DataLength)) > 0)
+                    DataLength += Count;
 
-            cs.Close();
-            fsCrypt.Close();
-            return (UInt32)StreamLength;
+                cs.Close();
+                fsCrypt.Close();
+            }
+            return (UInt32)DataLength;
 
         }
         public void EncryptMusicFiles()
@@ -129,10 +140,12 @@ namespace WelnoRix
                     using (FileStream outFile =
                                 File.Create(fi.FullName + ".gz"))
                     {
-                        using (GZipStream Compress = new GZipStream(outFile,CompressionMode.Compress))
+                        using (GZipStream Compress = new GZipStream(outFile,CompressionMode.Compress, true))
                         {
-                            // Copy the source file into the compression stream.
+                            // Copy the source file into the compression stream, and close it so the
+                            // whole compressed file is written before its size is shown.
                             inFile.CopyTo(Compress);
+                            Compress.Close();
 
                             Console.WriteLine("Compressed {0} from {1} to {2} bytes.",
                             fi.Name, fi.Length.ToString(), outFile.Length.ToString());
@@ -562,36 +575,41 @@ namespace WelnoRix
                 Application.DoEvents();
             } while (LoadingScore == true);
             LoadingScore = true;
-
-            //If there is no file, create a fake highest score file
-            String filename = Path.Combine(general.SavePath, "hs" + skill.ToString() + ".dat");
-
-            if (!File.Exists(filename))
+            try
             {
-                CreateGenericScores(skill);
-            }
+                //If there is no file, create a fake highest score file
+                String filename = Path.Combine(general.SavePath, "hs" + skill.ToString() + ".dat");
 
-            using (StreamReader sr = new StreamReader(filename))
-            {
-                //Get the entire file contents
-                getFileContent = sr.ReadToEnd();
-                for (int i = 0; i < 10; i++)
+                if (!File.Exists(filename))
                 {
-                    getLength = getStartIndex + 1;
-                    getStartIndex = getFileContent.IndexOf(Convert.ToChar(255), getLength);
-                    HSUser[i] = security.decrypt(getFileContent.Substring(getLength, getStartIndex - getLength));
-                    getLength = getStartIndex + 1;
-                    getStartIndex = getFileContent.IndexOf(Convert.ToChar(255), getLength);
-                    HSScore[i] = Convert.ToInt32(security.decrypt(getFileContent.Substring(getLength, getStartIndex - getLength)));
-                    getLength = getStartIndex + 1;
-                    getStartIndex = getFileContent.IndexOf(Convert.ToChar(255), getLength);
-                    HSWord[i] = security.decrypt(getFileContent.Substring(getLength, getStartIndex - getLength));
-                    getLength = getStartIndex + 1;
-                    getStartIndex = getFileContent.IndexOf(Convert.ToChar(255), getLength);
-                    HSWordScore[i] = Convert.ToInt32(security.decrypt(getFileContent.Substring(getLength, getStartIndex - getLength)));
+                    CreateGenericScores(skill);
+                }
+
+                using (StreamReader sr = new StreamReader(filename))
+                {
+                    //Get the entire file contents
+                    getFileContent = sr.ReadToEnd();
+                    for (int i = 0; i < 10; i++)
+                    {
+                        getLength = getStartIndex + 1;
+                        getStartIndex = getFileContent.IndexOf(Convert.ToChar(255), getLength);
+                        HSUser[i] = security.decrypt(getFileContent.Substring(getLength, getStartIndex - getLength));
+                        getLength = getStartIndex + 1;
+                        getStartIndex = getFileContent.IndexOf(Convert.ToChar(255), getLength);
+                        HSScore[i] = Convert.ToInt32(security.decrypt(getFileContent.Substring(getLength, getStartIndex - getLength)));
+                        getLength = getStartIndex + 1;
+                        getStartIndex = getFileContent.IndexOf(Convert.ToChar(255), getLength);
+                        HSWord[i] = security.decrypt(getFileContent.Substring(getLength, getStartIndex - getLength));
+                        getLength = getStartIndex + 1;
+                        getStartIndex = getFileContent.IndexOf(Convert.ToChar(255), getLength);
+                        HSWordScore[i] = Convert.ToInt32(security.decrypt(getFileContent.Substring(getLength, getStartIndex - getLength)));
+                    }
                 }
             }
-            LoadingScore = false;
+            finally
+            {
+                LoadingScore = false;
+            }
             if (Debug.Enabled) Debug.Update("FileOperations", "LoadHighScores");
         }
 

@@ -35,7 +35,7 @@ namespace Icy_Words.Tests
         [Fact]
         public void NothingPlaysAtVolumeZeroOrWithEffectsOffOrFromAMissingFile()
         {
-            // Audio skips a first call with 0, so the volume goes to 50 first
+            // the volume goes from 50 to 0
             Program.audio.SetVolume(50);
             Program.audio.SetVolume(0);
             int effects = EffectsPlayed();
