@@ -89,10 +89,10 @@ namespace Icy_Words
             try
             {
                 string versionInfo;
-                WebClient versionClient = new WebClient();
-                Stream stream = versionClient.OpenRead("http://www.frostylantern.example/apps/icy_words/version.txt");
-                StreamReader reader = new StreamReader(stream);
-                versionInfo = reader.ReadToEnd();
+                using (WebClient versionClient = new WebClient())
+                using (Stream stream = versionClient.OpenRead("http://www.frostylantern.example/apps/icy_words/version.txt"))
+                using (StreamReader reader = new StreamReader(stream))
+                    versionInfo = reader.ReadToEnd();
 
                 int sepIndex = versionInfo.IndexOf("~", 0);
                 updateversion = versionInfo.Substring(0, sepIndex);
@@ -100,10 +100,6 @@ namespace Icy_Words
                 sepIndex = versionInfo.IndexOf("~", sepIndex + 1);
                 updatedetails = versionInfo.Substring(lastIndex + 1, sepIndex - lastIndex - 1);
                 NewVersion = updateversion;
-
-                reader.Dispose();
-                stream.Dispose();
-                versionClient.Dispose();
 
                 File.WriteAllText(Path.Combine(Program.SavePath, "update.dat"), Program.security.encrypt(versionInfo));
             }
@@ -129,8 +125,8 @@ namespace Icy_Words
                 else
                 {
                     string currentVersion = Application.ProductVersion.ToString();
-                    int newVer = Convert.ToInt32(NewVersion.Replace(".", "0"));
-                    int curVer = Convert.ToInt32(currentVersion.Replace(".", "0"));
+                    Version newVer = new Version(NewVersion);
+                    Version curVer = new Version(currentVersion);
 
                     if (newVer > curVer)
                     {
@@ -156,8 +152,8 @@ namespace Icy_Words
             NewVersion = versionInfo.Substring(0, sepIndex);
 
             string currentVersion = Application.ProductVersion.ToString();
-            int newVer = Convert.ToInt32(NewVersion.Replace(".", "0"));
-            int curVer = Convert.ToInt32(currentVersion.Replace(".", "0"));
+            Version newVer = new Version(NewVersion);
+            Version curVer = new Version(currentVersion);
 
             if (newVer > curVer)
             {
@@ -197,6 +193,9 @@ namespace Icy_Words
 
             if (checkOnline)
             {
+                // A check after a cancelled download runs on the same worker: its handlers go on once
+                CheckUpdate.DoWork -= new DoWorkEventHandler(CheckUpdate_DoWork);
+                CheckUpdate.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(CheckUpdate_RunWorkerCompleted);
                 CheckUpdate.DoWork += new DoWorkEventHandler(CheckUpdate_DoWork);
                 CheckUpdate.RunWorkerCompleted += new RunWorkerCompletedEventHandler(CheckUpdate_RunWorkerCompleted);
                 CheckUpdate.RunWorkerAsync();
@@ -852,7 +851,9 @@ namespace Icy_Words
 
             Downloading = true;
 
-            pbDownload.CreateGraphics().DrawString(""+0+"%", new Font(("Arial"), (8.25f), FontStyle.Regular), System.Drawing.Brushes.White, new PointF(pbDownload.Width / 2 - 10, pbDownload.Height / 2 - 7));
+            using (Graphics pbGraphics = pbDownload.CreateGraphics())
+            using (Font pbFont = new Font(("Arial"), (8.25f), FontStyle.Regular))
+                pbGraphics.DrawString(""+0+"%", pbFont, System.Drawing.Brushes.White, new PointF(pbDownload.Width / 2 - 10, pbDownload.Height / 2 - 7));
 
             lblDownload.ForeColor = System.Drawing.Color.White;
             lblDownload.Text = "Downloading Update, Please Wait...";
@@ -980,6 +981,7 @@ namespace Icy_Words
 
             Register frm = new Register();
             frm.ShowDialog();
+            frm.Dispose();
             if (Program.fileop.cancelreg == false)
             {
                 if (Program.fileop.SaveRegistration(Program.fileop.username, Program.fileop.email, Program.fileop.registerkey) == true)
@@ -1335,7 +1337,9 @@ namespace Icy_Words
 
             pbDownload.Value = pct;
 
-            pbDownload.CreateGraphics().DrawString(""+pct+"%", new Font(("Arial"), (8.25f), FontStyle.Regular), System.Drawing.Brushes.White, new PointF(pbDownload.Width / 2 - 10, pbDownload.Height / 2 - 7));
+            using (Graphics pbGraphics = pbDownload.CreateGraphics())
+            using (Font pbFont = new Font(("Arial"), (8.25f), FontStyle.Regular))
+                pbGraphics.DrawString(""+pct+"%", pbFont, System.Drawing.Brushes.White, new PointF(pbDownload.Width / 2 - 10, pbDownload.Height / 2 - 7));
             
             if (Debug.Enabled)
                 Debug.Update("MainMenu", "client_DownloadProgressChanged", pct.ToString());
@@ -1356,8 +1360,10 @@ namespace Icy_Words
 
             if (cmdClose.Visible == true)
             {
+                // The close only closes the screen shown; the program stays
                 cmdClose.PerformClick();
                 e.Cancel = true;
+                return;
             }
 
             if (Downloading == true)

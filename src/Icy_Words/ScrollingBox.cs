@@ -191,18 +191,28 @@ namespace Icy_Words
         {
             int i;
 
+            // Disposing a control also takes it out of this box's Controls
             for (i = 0; i < lblcount; i++)
+            {
+                label[i].Dispose();
                 label[i] = null;
+            }
 
             lblcount = 0;
 
             for (i = 0; i < lnkcount; i++)
+            {
+                linklabel[i].Dispose();
                 linklabel[i] = null;
+            }
 
             lnkcount = 0;
 
             for (i = 0; i < piccount; i++)
+            {
+                picturebox[i].Dispose();
                 picturebox[i] = null;
+            }
 
             piccount = 0;
 
@@ -315,7 +325,13 @@ namespace Icy_Words
                 }
             }
 
-            switch (controls[nextobject - 1])
+            // The last object shown decides when the scroll starts again; breaks and ignored
+            // types after it show nothing
+            int last = nextobject - 1;
+            while (last > 0 && "IiLlHh".IndexOf(controls[last]) == -1)
+                last--;
+
+            switch (controls[last])
             {
                 case 'I':
                 case 'i':

@@ -576,7 +576,9 @@ namespace Icy_Words
                     lstWords.DataSource = Source6;
                     break;
             }
-            lstWords.SetSelected(0, true);
+            // The letter group may have no words of this length
+            if (lstWords.Items.Count > 0)
+                lstWords.SetSelected(0, true);
 
             if (Debug.Enabled) { Debug.Update("WordEditor", "tabLetterCount_SelectedIndexChanged"); }
         }
@@ -723,6 +725,9 @@ namespace Icy_Words
                         tabLetters.SelectedIndex = 8;
                         break;
                 }
+                // A tab that was already selected raises no SelectedIndexChanged, so its filter is
+                // applied here again
+                ApplyFilter();
 
                 // The length tab is selected after the letter tab, so the list switches to the
                 // table that now holds the word and the next line can find it.
@@ -775,6 +780,8 @@ namespace Icy_Words
                 FourLetter.Clear();
                 FiveLetter.Clear();
                 SixLetter.Clear();
+                // Emptying the tables is one pending change, so Cancel offers to save it
+                ChangeCount++;
             }
             catch
             {
@@ -854,6 +861,10 @@ namespace Icy_Words
                     {
                         ret = false;
                     }
+                    break;
+                default:
+                    // No word of another length is in the tables, an empty one included
+                    ret = false;
                     break;
             }
 
@@ -1037,8 +1048,8 @@ namespace Icy_Words
             Program.LoadWordList();
 
             // The game's lists are reloaded from the file just written before the total is shown.
-            // With the invariant culture, 12345 is shown as "12,345".
-            MessageBox.Show("Saved " + total.ToString("#,#", CultureInfo.InvariantCulture) + " words.", "Status", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            // With the invariant culture, 12345 is shown as "12,345" and 0 as "0".
+            MessageBox.Show("Saved " + total.ToString("#,0", CultureInfo.InvariantCulture) + " words.", "Status", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
 
         private void cmdCancel_Click(object sender, EventArgs e)
@@ -1328,6 +1339,8 @@ namespace Icy_Words
                 MessageBox.Show(WordsAdded.ToString() + " Word(s) Added\r\n" + WordsModified.ToString() + " Word(s) Modifieid\r\n"
                     + WordsDeleted.ToString() + " Word(s) Deleted\r\n" + WordsSkipped.ToString() + " Word(s) Skipped", "Import Complete");
             }
+            else
+                OpenFile.Dispose();
 
             if (Debug.Enabled) { Debug.Update("WordEditor", "Import"); }
         }

@@ -82,7 +82,7 @@ namespace Icy_Words.Tests
             Assert.False((bool)Priv.Call(menu, "IsUpdateValid"));
             Assert.False(File.Exists(cache));
 
-            File.WriteAllText(cache, Program.security.encrypt("0.4.9.9~Older~"));
+            File.WriteAllText(cache, Program.security.encrypt("0.4.10.0~Older~"));
             Assert.False((bool)Priv.Call(menu, "IsUpdateValid"));
 
             File.WriteAllText(cache, Program.security.encrypt("0.6.0.0~New words~"));

@@ -173,6 +173,30 @@ namespace Icy_Words.Tests
             Assert.True(about.Visible);
             Assert.StartsWith("Icy Words\r\n0.5.0.0\r\n", about.Text);
             Assert.True(Priv.Get<LinkLabel>(menu, "lblWebsite").Visible);
+
+            // closing the window while About shows closes About only
+            menu.Close();
+            Assert.False(about.Visible);
+            Assert.False(menu.IsDisposed);
+            Assert.False(Program.CloseGame);
+        }
+
+        [Fact]
+        public void TheCreditsStartAgainAfterTheirLastLineAndClearingThemRemovesTheirLines()
+        {
+            ScrollingBox credits = new ScrollingBox { Height = 100 };
+            credits.AddObject('L', "Frosty Lantern Games");
+            credits.AddObject('B');
+            Label line = Priv.Get<Label[]>(credits, "label")[0];
+
+            // the line starts below the box and leaves it at the top after some 160 ticks
+            for (int tick = 0; tick < 200; tick++)
+                Priv.Call(credits, "timer1_Tick", credits, EventArgs.Empty);
+            Assert.True(line.Top > 0);
+
+            credits.ClearObjects();
+            Assert.Empty(credits.Controls);
+            Assert.True(line.IsDisposed);
         }
 
         [Fact]

@@ -152,6 +152,10 @@ namespace Icy_Words.Tests
             dialogs = Import(editor, "[IMPORT]", "1.0.0", "[REMOVE]", "*");
             Assert.Contains("Import Complete: 0 Word(s) Added\r\n0 Word(s) Modifieid\r\n" + words + " Word(s) Deleted\r\n0 Word(s) Skipped", dialogs.Seen);
             Assert.Equal(0, Priv.Get<DataTable>(editor, "SixLetter").Rows.Count);
+
+            // the length tabs of the empty list
+            Priv.Get<TabControl>(editor, "tabLetterCount").SelectedIndex = 1;
+            Assert.Empty(Priv.Get<ListBox>(editor, "lstWords").Items);
         }
     }
 }
