@@ -901,9 +901,11 @@ namespace Icy_Words
                         e.Handled = true;
                         // Hard drop: the master steps by blockspeed until checkblocks lands it and
                         // StartNewBlock clears blockMoving. moveMaster calls DoEvents on each
-                        // step, so the form keeps painting.
+                        // step, so the form keeps painting. A pause, a minimise or Escape inside
+                        // those DoEvents turns the timer off, which stops checkblocks: the drop
+                        // ends there, and the block falls on with the timer once the game resumes.
                         blockMoving = true;
-                        while (blockMoving)
+                        while (blockMoving && tmrDropBlock.Enabled)
                         {
                             MasterTopPos = (MasterTopPos + blockspeed);
                             moveMaster(picMasterBlock.Left, MasterTopPos);
@@ -1019,7 +1021,8 @@ namespace Icy_Words
             }
 
             // Lowercase marks a wildcard, drawn in green. GetPoints multiplies the score of any
-            // word that contains one.
+            // word that contains one. The cell's own earlier image is freed.
+            Image OldImage = Letter[x, y].Image;
             if (char.IsLower(NewLetter))
             {
                 // this means it's a wild card block.
@@ -1029,6 +1032,8 @@ namespace Icy_Words
             {
                 Letter[x, y].Image = GetLetterFromImage(x, y, NewLetter, Brushes.Black);
             }
+            if (OldImage != null)
+                OldImage.Dispose();
 
             if (WelnoRix.Debug.Enabled)
             {
@@ -1800,8 +1805,9 @@ namespace Icy_Words
             int y = 45;
             try
             {
-                using (Graphics g = e.Graphics)
+                // The Graphics belongs to the paint event, which disposes it
                 {
+                    Graphics g = e.Graphics;
                     Rectangle pnl = pnlFoundWords.ClientRectangle;
                     Border3DStyle BorderStyle = Border3DStyle.Raised;
 
@@ -1860,9 +1866,10 @@ namespace Icy_Words
 
             try
             {
-                using (Graphics g = e.Graphics)
+                // The Graphics belongs to the paint event, which disposes it
                 {
-                    Rectangle pnl = pnlFoundWords.ClientRectangle;
+                    Graphics g = e.Graphics;
+                    Rectangle pnl = pnlScore.ClientRectangle;
                     Border3DStyle BorderStyle = Border3DStyle.Raised;
 
                     ControlPaint.DrawBorder3D(e.Graphics, pnl, BorderStyle);
@@ -2491,8 +2498,10 @@ namespace Icy_Words
                         case 31: tempTop = Convert.ToInt32(Program.security.decrypt(readstr.Substring(CurPos, StartPos - CurPos))); break;
                         case 32: Skill = Convert.ToInt32(Program.security.decrypt(readstr.Substring(CurPos, StartPos - CurPos))); 
                             // The saved difficulty replaces the current setting and is written
-                            // back to the settings.
+                            // back to the settings. The quotas and speeds are those of the saved
+                            // difficulty.
                             Program.fileop.Difficulty = Skill;
+                            InitializeLevels();
                             break;
                     }
 
@@ -3227,7 +3236,7 @@ namespace Icy_Words
             {
                 // The bonus level never reaches the 100-and-up slots, so it has no bomb or ice
                 // blocks.
-                MaxRand = 99;
+                MaxRand = 100;
             }
             else if ((Skill == 0 && curLevel >= 6) ||
                         (Skill == 1 && curLevel >= 6) ||
@@ -3245,14 +3254,14 @@ namespace Icy_Words
             }
             else
             {
-                MaxRand = 99;
+                MaxRand = 100;
             }
 
             // we dial back the amount of vowels if the preceeding letter was a vowel
             do
             {
-                // Random.Next excludes its upper bound, so randno runs 1 to 98 with MaxRand 99 and
-                // 1 to 108 with 109. Slot 99 is therefore reachable only with the wider range.
+                // Random.Next excludes its upper bound, so randno runs 1 to 99 with MaxRand 100 and
+                // 1 to 108 with 109.
                 // After a vowel, the draw repeats until it is 41 or more, which excludes every
                 // vowel slot (1 to 40).
                 randno = Rnd.Next(1, MaxRand);

@@ -84,7 +84,7 @@ namespace Icy_Words
             if (WelnoRix.Debug.Enabled)
                 WelnoRix.Debug.Update("HighScores", "OnPaintBackground");
 
-			Font Title;
+			Font Title = null;
 
             Color Shade1;
             Color Shade2 = Color.AntiqueWhite;
@@ -159,6 +159,8 @@ namespace Icy_Words
             finally
             {
                 BackBrush.Dispose();
+                if (Title != null)
+                    Title.Dispose();
             }
         }
 
@@ -205,8 +207,12 @@ namespace Icy_Words
             if (WelnoRix.Debug.Enabled)
                 WelnoRix.Debug.Update("HighScores", "RenderWord", Text);
 
-			// Initializes Image in each PictureBox With Transparent Backcolored Bitmap
+			// Initializes Image in each PictureBox With Transparent Backcolored Bitmap, and frees the
+			// one it replaces
+			Image OldImage = pb.Image;
 			pb.Image = new Bitmap(pb.Width, pb.Height);
+			if (OldImage != null)
+				OldImage.Dispose();
 			using (Graphics FormGraphics = Graphics.FromImage(pb.Image))
 			{
 				// Creates Solid Transparent Background
@@ -258,6 +264,10 @@ namespace Icy_Words
 					// Adjusts FloatTextStretch To Shift To The Next Tile
 					FloatTextStretch = FloatTextStretch + 18f;
 				}
+
+				ClearBrush.Dispose();
+				NoHighlightBrush.Dispose();
+				HighlightBrush.Dispose();
 			}	//end using
             if (WelnoRix.Debug.Enabled)
                 WelnoRix.Debug.Update("HighScores", "RenderWord", Text);
@@ -308,13 +318,17 @@ namespace Icy_Words
                     i++;
 
                     lblField[fld].Text = HSUser[j];
-                    // A score of zero or less leaves the label's earlier text in place; the same
-                    // applies to the word score below.
+                    // A score of zero or less is shown blank; the same applies to the word score
+                    // below.
                     if (HSScore[j] > 0)
                         lblField[fld + 1].Text = HSScore[j].ToString();
+                    else
+                        lblField[fld + 1].Text = "";
                     lblField[fld + 2].Text = HSWord[j].ToString();
                     if (HSWordScore[j] > 0)
                         lblField[fld + 3].Text = HSWordScore[j].ToString();
+                    else
+                        lblField[fld + 3].Text = "";
 
                     j++;
                 }

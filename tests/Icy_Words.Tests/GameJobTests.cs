@@ -49,7 +49,8 @@ namespace Icy_Words.Tests
         public void PauseHidesTheLettersAndPausesTheMusicUntilPressedAgain()
         {
             MainMenu menu = StartMenu();
-            bool musicBefore = false, musicPaused = true, musicAfter = false, runningPaused = true;
+            bool musicBefore = false, musicPaused = true, musicAfter = false, runningPaused = true, dropPaused = false;
+            int droppedTo = 0;
             string labelPaused = null;
             System.Drawing.Image letterImage = null, pausedImage = null;
             System.Drawing.Color iceBefore = System.Drawing.Color.Empty, iceAfter = System.Drawing.Color.Empty;
@@ -71,6 +72,19 @@ namespace Icy_Words.Tests
                 Key(game, Keys.Pause);
                 musicAfter = Program.audio.isMusicPlaying() && Priv.Get<Timer>(game, "tmrDropBlock").Enabled;
                 iceAfter = ((System.Drawing.Bitmap)cell.Image).GetPixel(1, 1);
+
+                // Pause pressed while Space drops the block; a drop that runs on past the glass is
+                // ended by the watchdog
+                PictureBox master = Priv.Get<PictureBox>(game, "picMasterBlock");
+                game.BeginInvoke(new MethodInvoker(() => Key(game, Keys.Pause)));
+                using (Timer watchdog = new Timer { Interval = 100, Enabled = true })
+                {
+                    watchdog.Tick += (sender, e) => { if (master.Top > 1000) Priv.Set(game, "blockMoving", false); };
+                    Key(game, Keys.Space);
+                }
+                droppedTo = master.Top;
+                dropPaused = !Priv.Get<Timer>(game, "tmrDropBlock").Enabled;
+                Key(game, Keys.Pause);
             });
 
             Assert.True(musicBefore);
@@ -81,6 +95,9 @@ namespace Icy_Words.Tests
             Assert.True(musicAfter);
             // the letter comes back on the ice of its row in the drink
             Assert.Equal(iceBefore, iceAfter);
+            // the drop stops where the pause found it
+            Assert.True(dropPaused);
+            Assert.InRange(droppedTo, -64, 660);
         }
 
         [Fact]
@@ -103,6 +120,7 @@ namespace Icy_Words.Tests
         {
             MainMenu menu = StartMenu();
             string saved = null;
+            Settings(1, 100, 1);
             Play(menu, "New Game", game =>
             {
                 Put(game, 0, 3, 'C');
@@ -112,11 +130,22 @@ namespace Icy_Words.Tests
                 saved = Snapshot(game);
             });
 
+            // the game was saved on Normal and the setting is Easy again
+            Settings(1, 100, 0);
             string resumed = null;
-            Play(menu, "Resume Game", game => resumed = Snapshot(game));
+            int quota = 0, speed = 0;
+            Play(menu, "Resume Game", game =>
+            {
+                resumed = Snapshot(game);
+                quota = Priv.Get<ProgressBar>(game, "pbLevel").Maximum;
+                speed = Priv.Get<int>(game, "timervalue");
+            });
 
             Assert.Contains("CAT", saved);
             Assert.Equal(saved, resumed);
+            // level 1 on Normal
+            Assert.Equal(20, quota);
+            Assert.Equal(480, speed);
         }
 
         static string Snapshot(Game game)
