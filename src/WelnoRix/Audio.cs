@@ -58,13 +58,13 @@ namespace WelnoRix
 
         public int GetVolume()
         {
-            int pOut1 = 0;
-            player.GetMasterVolume(ref pOut1, ref pOut1);
+            int volume = 0;
+            player.GetMasterVolume(ref volume, ref volume);
 
             if (Debug.Enabled)
-                Debug.Update("Audio", "GetVolume", pOut1.ToString(), true);
+                Debug.Update("Audio", "GetVolume", volume.ToString(), true);
 
-            return pOut1;
+            return volume;
         }
 
         public bool isMusicPlaying()
@@ -112,7 +112,7 @@ namespace WelnoRix
                 uint DataLen = FileOp.DecryptFileToByteArray(Filename, ref dataBuffer);
 
                 #region "Decrypt File into mem"
-                int pOut1 = 0;
+                int volume = 0;
                 #endregion
 
                 #region "Audio Handling"
@@ -120,17 +120,17 @@ namespace WelnoRix
 
                 // The same variable is passed for both left and right, so only one channel's value
                 // is kept. The fade then targets that value on both sides.
-                player.GetMasterVolume(ref pOut1, ref pOut1);
+                player.GetMasterVolume(ref volume, ref volume);
 
                 libZPlay.TStreamTime NowTime = new libZPlay.TStreamTime() { };
                 libZPlay.TStreamTime FutureTime = new libZPlay.TStreamTime() { };
 
-                NowTime.sec = Convert.ToUInt32(0);
-                FutureTime.sec = Convert.ToUInt32(1);
+                NowTime.sec = 0;
+                FutureTime.sec = 1;
                 // This is a one-second fade-in from silence, from second 0 to second 1, up to the
                 // current master level. For example, with a master volume of 80, volume rises from
                 // 0 to 80 over the first second.
-                player.SlideVolume(libZPlay.TTimeFormat.tfSecond, ref NowTime, 0, 0, libZPlay.TTimeFormat.tfSecond, ref FutureTime, pOut1, pOut1);
+                player.SlideVolume(libZPlay.TTimeFormat.tfSecond, ref NowTime, 0, 0, libZPlay.TTimeFormat.tfSecond, ref FutureTime, volume, volume);
 
                 player.StartPlayback();
                 #endregion
@@ -150,9 +150,9 @@ namespace WelnoRix
             if (Debug.Enabled)
                 Debug.Update("Audio", "FadeOutMusic");
 
-            int p_pOut1 = 0;
-            int p_pOut2 = 0;
-            player.GetPlayerVolume(ref p_pOut1, ref p_pOut2);
+            int leftVolume = 0;
+            int rightVolume = 0;
+            player.GetPlayerVolume(ref leftVolume, ref rightVolume);
 
             libZPlay.TStreamTime Now = new libZPlay.TStreamTime() { };
             libZPlay.TStreamTime Future = new libZPlay.TStreamTime() { };
@@ -161,8 +161,8 @@ namespace WelnoRix
             // The fade ends one second after the current position, for example from 42 s to 43 s.
             // The player volume is read first so the slide starts from the present level rather
             // than jumping.
-            Future.sec = Convert.ToUInt32(Now.sec+1);
-            player.SlideVolume(libZPlay.TTimeFormat.tfSecond, ref Now, p_pOut1, p_pOut2, libZPlay.TTimeFormat.tfSecond, ref Future, 0, 0);
+            Future.sec = Now.sec+1;
+            player.SlideVolume(libZPlay.TTimeFormat.tfSecond, ref Now, leftVolume, rightVolume, libZPlay.TTimeFormat.tfSecond, ref Future, 0, 0);
 
 
             if (Debug.Enabled)
@@ -183,20 +183,20 @@ namespace WelnoRix
                 if (Path.GetExtension(Filename).ToUpper() == ".OGG")
                 {
                     #region "Create Player"
-                    int pOut1 = 0;
+                    int volume = 0;
                     #endregion
 
                     #region "Audio Handling"
                     player.OpenFile(Filename, libZPlay.TStreamFormat.sfAutodetect);
 
-                    player.GetMasterVolume(ref pOut1, ref pOut1);
+                    player.GetMasterVolume(ref volume, ref volume);
 
                     libZPlay.TStreamTime NowTime = new libZPlay.TStreamTime() { };
                     libZPlay.TStreamTime FutureTime = new libZPlay.TStreamTime() { };
 
-                    NowTime.sec = Convert.ToUInt32(0);
-                    FutureTime.sec = Convert.ToUInt32(1);
-                    player.SlideVolume(libZPlay.TTimeFormat.tfSecond, ref NowTime, 0, 0, libZPlay.TTimeFormat.tfSecond, ref FutureTime, pOut1, pOut1);
+                    NowTime.sec = 0;
+                    FutureTime.sec = 1;
+                    player.SlideVolume(libZPlay.TTimeFormat.tfSecond, ref NowTime, 0, 0, libZPlay.TTimeFormat.tfSecond, ref FutureTime, volume, volume);
                     
                     player.StartPlayback();
 
@@ -216,9 +216,9 @@ namespace WelnoRix
             if (Debug.Enabled)
                 Debug.Update("Audio", "StartBackgroundMusic", FileName);
 
-            string myFileSpecusingensionsPath = Path.Combine(Path.Combine(general.ResourcePath, "music"), FileName);
+            string musicPath = Path.Combine(Path.Combine(general.ResourcePath, "music"), FileName);
 
-            PlayOGG(myFileSpecusingensionsPath);
+            PlayOGG(musicPath);
 
             if (Debug.Enabled)
                 Debug.Update("Audio", "StartBackgroundMusic", FileName);
