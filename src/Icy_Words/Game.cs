@@ -2069,8 +2069,8 @@ namespace Icy_Words
             string[] arrayToCheck = Program.ThreeLetter;
             bool WasRunning = false;    // used to restore the running state
             int iCurrentLevel = 0;
-            StringBuilder tempVert = new StringBuilder();
             StringBuilder tempHoriz = new StringBuilder();
+            StringBuilder tempVert = new StringBuilder();
 
             // loop through the sizes of the main words, we do this
             // by the amount of words in our wordlist that is the least
@@ -2108,17 +2108,17 @@ namespace Icy_Words
                         // append the letter combos to a horizontal and vertical stringbuilder
                         for (int i = 0; i < j; i++)
                         {
-                            // tempVert takes j cells going right along row y, and tempHoriz takes
+                            // tempHoriz takes j cells going right along row y, and tempVert takes
                             // j cells going down column x. A start past xCount or yCount leaves
                             // that builder empty, and the length test then skips it.
                             if (x <= xCount)
                             {
-                                tempVert.Append(this.LetterArray[x + i, y]);
+                                tempHoriz.Append(this.LetterArray[x + i, y]);
                             }
 
                             if (y <= yCount)
                             {
-                                tempHoriz.Append(this.LetterArray[x, y + i]);
+                                tempVert.Append(this.LetterArray[x, y + i]);
                             }
 
                             switch (j)
@@ -2131,19 +2131,19 @@ namespace Icy_Words
                         }
 
                         // check our words to see if they match.
-                        if (tempVert.ToString().Trim().Length >= j)
+                        if (tempHoriz.ToString().Trim().Length >= j)
                         {
                             // Trim removes only leading and trailing blanks. A run with an empty
                             // cell at either end fails the length test, while a run with a blank
                             // inside still reaches this lookup. The lookup uses the upper-cased
                             // run, so a lowercase wildcard matches as its capital. The bonus test
                             // below compares the run as stored, case included.
-                            if (arrayToCheck.Contains(tempVert.ToString().ToUpper()))
+                            if (arrayToCheck.Contains(tempHoriz.ToString().ToUpper()))
                             {
                                 Match = true;
                                 ResetMaster();
 
-                                if (tempVert.ToString() == this.BonusWord)
+                                if (tempHoriz.ToString() == this.BonusWord)
                                 {
                                     Program.audio.PlaySFX2(sndBonusWord);
                                     // A bonus word scores 1000 on top of its normal GetPoints
@@ -2189,7 +2189,7 @@ namespace Icy_Words
                                 Match = true;
                                 ResetMaster();
 
-                                Points = GetPoints(tempVert.ToString());
+                                Points = GetPoints(tempHoriz.ToString());
                                 GameScore = GameScore + Points;
                                 pnlPreview.Invalidate();
                                 pnlScore.Invalidate();
@@ -2199,7 +2199,7 @@ namespace Icy_Words
                                 System.Threading.Thread.Sleep(62);
                                 iCurrentLevel = curLevel;
 
-                                AddWord(tempVert.ToString(), Points);
+                                AddWord(tempHoriz.ToString(), Points);
 
                                 // If curLevel moved on while this word was handled, the scan
                                 // returns at once, skipping the clearing below and the timer
@@ -2208,15 +2208,15 @@ namespace Icy_Words
                             }
                         }
 
-                        // same as above, but for the horizontal
-                        if (tempHoriz.ToString().Trim().Length >= j)
+                        // same as above, but for the vertical
+                        if (tempVert.ToString().Trim().Length >= j)
                         {
-                            if (arrayToCheck.Contains(tempHoriz.ToString().ToUpper()))
+                            if (arrayToCheck.Contains(tempVert.ToString().ToUpper()))
                             {
                                 Match = true;
                                 ResetMaster();
 
-                                if (tempHoriz.ToString() == this.BonusWord)
+                                if (tempVert.ToString() == this.BonusWord)
                                 {
                                     Program.audio.PlaySFX2(sndBonusWord);
                                     GameScore += 1000;
@@ -2251,7 +2251,7 @@ namespace Icy_Words
                                 Match = true;
                                 ResetMaster();
 
-                                Points = GetPoints(tempHoriz.ToString());
+                                Points = GetPoints(tempVert.ToString());
                                 GameScore = GameScore + Points;
                                 pnlPreview.Invalidate();
                                 pnlScore.Invalidate();
@@ -2261,15 +2261,15 @@ namespace Icy_Words
                                 System.Threading.Thread.Sleep(62);
                                 iCurrentLevel = curLevel;
 
-                                AddWord(tempHoriz.ToString(), Points);
+                                AddWord(tempVert.ToString(), Points);
 
                                 if (iCurrentLevel != curLevel) { return; }
                             }
                         }
 
                         // clear the vertical temp and horizontal temp
-                        tempVert.Clear();
                         tempHoriz.Clear();
+                        tempVert.Clear();
                     }
                 }
             }
