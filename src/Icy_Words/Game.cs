@@ -3668,12 +3668,12 @@ namespace Icy_Words
                 WelnoRix.Debug.Update("Game", "GetColorBlock");
             }
 
-            Color WhiteSet1 = Color.Black;
-            Color WhiteSet2 = Color.Black;
-            Color WhiteSet3 = Color.Black;
-            Color HSetMin = Color.Black;
-            Color VSetMin = Color.Black;
-            Color VSetMax = Color.Black;
+            Color BrightestRed = Color.Black;
+            Color BrightestGreen = Color.Black;
+            Color BrightestBlue = Color.Black;
+            Color DarkestRed = Color.Black;
+            Color DarkestGreen = Color.Black;
+            Color DarkestBlue = Color.Black;
 
             int red, green, blue;
             int maxR, maxG, maxB;
@@ -3694,31 +3694,31 @@ namespace Icy_Words
                 {
                     ColorSet[x, y] = CBitmap.GetPixel(x, y);
                     
-                    // WhiteSet1, WhiteSet2 and WhiteSet3 keep the pixel with the highest red,
-                    // green and blue respectively.
-                    if (ColorSet[x, y].R > WhiteSet1.R)
+                    // BrightestRed, BrightestGreen and BrightestBlue keep the pixel with the highest
+                    // red, green and blue respectively.
+                    if (ColorSet[x, y].R > BrightestRed.R)
                     {
-                        WhiteSet1 = ColorSet[x, y];
+                        BrightestRed = ColorSet[x, y];
                     }
-                    if (ColorSet[x, y].G > WhiteSet2.G)
+                    if (ColorSet[x, y].G > BrightestGreen.G)
                     {
-                        WhiteSet2 = ColorSet[x, y];
+                        BrightestGreen = ColorSet[x, y];
                     }
-                    if (ColorSet[x, y].B > WhiteSet3.B)
+                    if (ColorSet[x, y].B > BrightestBlue.B)
                     {
-                        WhiteSet3 = ColorSet[x, y];
+                        BrightestBlue = ColorSet[x, y];
                     }
-                    if (ColorSet[x, y].R < HSetMin.R)
+                    if (ColorSet[x, y].R < DarkestRed.R)
                     {
-                        HSetMin = ColorSet[x, y];
+                        DarkestRed = ColorSet[x, y];
                     }
-                    if (ColorSet[x, y].G < HSetMin.G)
+                    if (ColorSet[x, y].G < DarkestRed.G)
                     {
-                        VSetMin = ColorSet[x, y];
+                        DarkestGreen = ColorSet[x, y];
                     }
-                    if (ColorSet[x, y].B < HSetMin.B)
+                    if (ColorSet[x, y].B < DarkestRed.B)
                     {
-                        VSetMax = ColorSet[x, y];
+                        DarkestBlue = ColorSet[x, y];
                     }
                 }
             }
@@ -3744,41 +3744,41 @@ namespace Icy_Words
             {
                 // The shifts are measured against the reference pixel of the target's strongest
                 // channel. For level 1, (120, 32, 70), red leads, so red and green are measured
-                // against WhiteSet1 and blue against WhiteSet3. If both were (240, 240, 240), the
-                // shifts would be -120, -208 and -170.
-                red = r - WhiteSet1.R;
-                green = g - WhiteSet1.G;
-                blue = b - WhiteSet3.B;
-                maxR = WhiteSet1.R;
-                maxG = WhiteSet1.G;
-                maxB = WhiteSet1.B;
-                minR = HSetMin.R;
-                minG = HSetMin.G;
-                minB = HSetMin.B;
+                // against BrightestRed and blue against BrightestBlue. If both were (240, 240,
+                // 240), the shifts would be -120, -208 and -170.
+                red = r - BrightestRed.R;
+                green = g - BrightestRed.G;
+                blue = b - BrightestBlue.B;
+                maxR = BrightestRed.R;
+                maxG = BrightestRed.G;
+                maxB = BrightestRed.B;
+                minR = DarkestRed.R;
+                minG = DarkestRed.G;
+                minB = DarkestRed.B;
             }
             else if (g >= r && g >= b)
             {
-                red = r - WhiteSet2.R;
-                green = g - WhiteSet2.G;
-                blue = b - WhiteSet2.B;
-                maxR = WhiteSet2.R;
-                maxG = WhiteSet2.G;
-                maxB = WhiteSet2.B;
-                minR = VSetMin.R;
-                minG = VSetMin.G;
-                minB = VSetMin.B;
+                red = r - BrightestGreen.R;
+                green = g - BrightestGreen.G;
+                blue = b - BrightestGreen.B;
+                maxR = BrightestGreen.R;
+                maxG = BrightestGreen.G;
+                maxB = BrightestGreen.B;
+                minR = DarkestGreen.R;
+                minG = DarkestGreen.G;
+                minB = DarkestGreen.B;
             }
             else
             {
-                red = r - WhiteSet3.R;
-                green = g - WhiteSet3.G;
-                blue = b - WhiteSet3.B;
-                maxR = WhiteSet3.R;
-                maxG = WhiteSet3.G;
-                maxB = WhiteSet3.B;
-                minR = VSetMax.R;
-                minG = VSetMax.G;
-                minB = VSetMax.B;
+                red = r - BrightestBlue.R;
+                green = g - BrightestBlue.G;
+                blue = b - BrightestBlue.B;
+                maxR = BrightestBlue.R;
+                maxG = BrightestBlue.G;
+                maxB = BrightestBlue.B;
+                minR = DarkestBlue.R;
+                minG = DarkestBlue.G;
+                minB = DarkestBlue.B;
             }
 
             for (int y = 0; y < CBitmap.Height; y++)
