@@ -475,7 +475,7 @@ namespace Icy_Words
             }
 
             lblCurLevel.BorderStyle = BorderStyle.Fixed3D;
-            lblCurLevel.Font = new Font("Blocky Basic", 24F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+            lblCurLevel.Font = new Font("Blocky Basic", 24F, FontStyle.Bold, GraphicsUnit.Point, 0);
             lblCurLevel.Location = new Point(469, 610);
             lblCurLevel.Size = new Size(250, 99);
             lblCurLevel.Text = "Level 1";
@@ -649,7 +649,7 @@ namespace Icy_Words
             }
 
             // adjust master position by the block speed
-            MasterTopPos = (MasterTopPos + blockspeed);
+            MasterTopPos = MasterTopPos + blockspeed;
             // At the level 1, Skill 0 interval of 500 ms and 8 pixels a tick, crossing one
             // 65-pixel row takes about 8 ticks, roughly 4 seconds. Setting the location raises
             // Move, which runs checkblocks.
@@ -907,7 +907,7 @@ namespace Icy_Words
                         blockMoving = true;
                         while (blockMoving && tmrDropBlock.Enabled)
                         {
-                            MasterTopPos = (MasterTopPos + blockspeed);
+                            MasterTopPos = MasterTopPos + blockspeed;
                             moveMaster(picMasterBlock.Left, MasterTopPos);
                         }
                         break;
@@ -965,7 +965,7 @@ namespace Icy_Words
             Height = BMP.Height;
             // Height is a float, so the division keeps its fraction: 62 rows at blurLevel 4 give
             // ceil(15.5) = 16 rows.
-            BlurredHeight = (int)(Math.Ceiling((Height / blurLevel)));
+            BlurredHeight = (int)Math.Ceiling(Height / blurLevel);
             bBMP = new System.Drawing.Bitmap(Width, BlurredHeight, g);
 
             for (int i = 0; i < BMP.Width; i++)
@@ -1154,7 +1154,7 @@ namespace Icy_Words
 
             // The sheet is laid out in cells 48 wide and 63 tall, and each 47 by 62 crop starts
             // one pixel in. SetBlock(4, 1) takes the rectangle at (145, 1).
-            return (Bitmap)(Blocks.Clone(new Rectangle((48 * (x - 1)) + 1, (63 * (y - 1)) + 1, 47, 62), Blocks.PixelFormat));
+            return Blocks.Clone(new Rectangle((48 * (x - 1)) + 1, (63 * (y - 1)) + 1, 47, 62), Blocks.PixelFormat);
         }
 
         /// <summary>
@@ -1381,7 +1381,7 @@ namespace Icy_Words
             questionblock = false;
             picMasterBlock.Image = GetLetterFromImage(GetLetter, Brushes.Black);
             picMasterTemp.Image = picMasterTemp.Image;
-            LastLetter = Convert.ToChar(GetLetter);
+            LastLetter = GetLetter;
             
             if (WelnoRix.Debug.Enabled)
             {
@@ -1400,7 +1400,7 @@ namespace Icy_Words
             // Left 211 is column 4 (15 + 49 * 4), the middle of nine. A top of -64 puts the whole
             // 64-pixel block above the glass. MasterTopPos must match Top, because each drop step
             // rebuilds the position from it.
-            picMasterBlock.Location = new Point(211, -64);
+            picMasterBlock.Location = new Point(211, MasterTopPos);
             picMasterTemp.Location = picMasterBlock.Location;
 
             if (WelnoRix.Debug.Enabled)
@@ -1737,8 +1737,7 @@ namespace Icy_Words
             string LetterText;
             Graphics g = e.Graphics;
             Rectangle pnl = pnlPreview.ClientRectangle;
-            Border3DStyle BorderStyle = Border3DStyle.Raised;
-            ControlPaint.DrawBorder3D(e.Graphics, pnl, BorderStyle);
+            ControlPaint.DrawBorder3D(e.Graphics, pnl, Border3DStyle.Raised);
             ControlPaint.DrawBorder3D(g, 5, 70, 240, 45, Border3DStyle.Etched);
 
             if (Skill == 3)
@@ -1809,16 +1808,15 @@ namespace Icy_Words
                 {
                     Graphics g = e.Graphics;
                     Rectangle pnl = pnlFoundWords.ClientRectangle;
-                    Border3DStyle BorderStyle = Border3DStyle.Raised;
 
-                    ControlPaint.DrawBorder3D(e.Graphics, pnl, BorderStyle);
+                    ControlPaint.DrawBorder3D(e.Graphics, pnl, Border3DStyle.Raised);
                     for (int i = 0; i < 10; i++)
                     {
                         for (int j = 0; j < this.WordsFound[i, 0].Length; j++)
                         {
                             using (Font LFont = new Font("Blocky Basic", 24))
                             {
-                                if (char.IsLower(Convert.ToChar(this.WordsFound[i, 0][j])))
+                                if (char.IsLower(this.WordsFound[i, 0][j]))
                                 {
                                     // Letters are 20 pixels apart and rows 40 apart, starting at
                                     // 45, just below the 35-pixel score strip that covers the top
@@ -1870,9 +1868,8 @@ namespace Icy_Words
                 {
                     Graphics g = e.Graphics;
                     Rectangle pnl = pnlScore.ClientRectangle;
-                    Border3DStyle BorderStyle = Border3DStyle.Raised;
 
-                    ControlPaint.DrawBorder3D(e.Graphics, pnl, BorderStyle);
+                    ControlPaint.DrawBorder3D(e.Graphics, pnl, Border3DStyle.Raised);
 
                     using (Font LScore = new Font("Dunkin", 16))
                     {
@@ -1980,7 +1977,7 @@ namespace Icy_Words
                 // Each letter adds its value plus that value times SkillBonus, rounded up.
                 // Example, CAT on Skill 1 (bonus 0.5): C 45 + 23, A 15 + 8, T 15 + 8, for a total
                 // of 114.
-                NewScore += SubScore + (int)(Math.Ceiling(SubScore * SkillBonus));
+                NewScore += SubScore + (int)Math.Ceiling(SubScore * SkillBonus);
             }
 
             if (Multi > 0)
@@ -3028,7 +3025,7 @@ namespace Icy_Words
                     {
                         // 49 is the column pitch: 47 wide plus a 2-pixel gap. Only the neighbour
                         // in the bottom edge's row is tested, and ice ('_') counts as occupied.
-                        Move = (49 * direction);
+                        Move = 49 * direction;
                         if (direction == -1)
                         {
                             if (x > 0 && LetterArray[x - 1, y] == ' ')
@@ -3682,7 +3679,7 @@ namespace Icy_Words
             int r = 0;
             int g = 0;
             int b = 0;
-            Bitmap CBitmap = (Bitmap)(GrayBlock.Clone());
+            Bitmap CBitmap = (Bitmap)GrayBlock.Clone();
             int Width = CBitmap.Width;
             int Height = CBitmap.Height;
             
