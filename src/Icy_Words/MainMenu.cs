@@ -21,13 +21,13 @@ namespace Icy_Words
         
         CheckBox chkSFX = new CheckBox();
         
-        Slider sldVolume2 = new Slider();
+        Slider sldVolume = new Slider();
 
         Label lblSettings = new Label();
         Label lblHeader1 = new Label();
         Label lblHeader2 = new Label();
-        Label lblVolume1 = new Label();
-        Label lblVolume2 = new Label();
+        Label lblSFX = new Label();
+        Label lblVolume = new Label();
         Label lblDifficulty = new Label();
         Label lblMode = new Label();
         Label lblRegister = new Label();
@@ -124,7 +124,7 @@ namespace Icy_Words
                 }
                 else
                 {
-                    string currentVersion = Application.ProductVersion.ToString();
+                    string currentVersion = Application.ProductVersion;
                     Version newVer = new Version(NewVersion);
                     Version curVer = new Version(currentVersion);
 
@@ -151,7 +151,7 @@ namespace Icy_Words
             int sepIndex = versionInfo.IndexOf("~", 0);
             NewVersion = versionInfo.Substring(0, sepIndex);
 
-            string currentVersion = Application.ProductVersion.ToString();
+            string currentVersion = Application.ProductVersion;
             Version newVer = new Version(NewVersion);
             Version curVer = new Version(currentVersion);
 
@@ -387,33 +387,33 @@ namespace Icy_Words
             lblRegister.AutoSize = true;
             pnlSettings.Controls.Add(lblRegister);
 
-            lblVolume2.Text = "Game Volume";
-            lblVolume2.ForeColor = Color.White;
-            lblVolume2.Left = 5;
-            lblVolume2.Top = 10;
-            lblVolume2.AutoSize = true;
-            lblVolume2.Font = labelFont;
-            lblVolume2.BackColor = Color.Transparent;
-            pnlSettings.Controls.Add(lblVolume2);
+            lblVolume.Text = "Game Volume";
+            lblVolume.ForeColor = Color.White;
+            lblVolume.Left = 5;
+            lblVolume.Top = 10;
+            lblVolume.AutoSize = true;
+            lblVolume.Font = labelFont;
+            lblVolume.BackColor = Color.Transparent;
+            pnlSettings.Controls.Add(lblVolume);
 
-            sldVolume2.Left = 140;
-            sldVolume2.Top = 10;
-            sldVolume2.Width = 125;
-            sldVolume2.ThumbSize = 4;
-            sldVolume2.Minimum = 0;
-            sldVolume2.Maximum = 100;
-            sldVolume2.Value = 100;
-            sldVolume2.ValueChanged += new EventHandler(sldVolume2_ValueChanged);
-            pnlSettings.Controls.Add(sldVolume2);
+            sldVolume.Left = 140;
+            sldVolume.Top = 10;
+            sldVolume.Width = 125;
+            sldVolume.ThumbSize = 4;
+            sldVolume.Minimum = 0;
+            sldVolume.Maximum = 100;
+            sldVolume.Value = 100;
+            sldVolume.ValueChanged += new EventHandler(sldVolume_ValueChanged);
+            pnlSettings.Controls.Add(sldVolume);
 
-            lblVolume1.Text = "Enable Sound Effects";
-            lblVolume1.ForeColor = Color.White;
-            lblVolume1.Left = 5;
-            lblVolume1.Top = 45;
-            lblVolume1.AutoSize = true;
-            lblVolume1.Font = labelFont;
-            lblVolume1.BackColor = Color.Transparent;
-            pnlSettings.Controls.Add(lblVolume1);
+            lblSFX.Text = "Enable Sound Effects";
+            lblSFX.ForeColor = Color.White;
+            lblSFX.Left = 5;
+            lblSFX.Top = 45;
+            lblSFX.AutoSize = true;
+            lblSFX.Font = labelFont;
+            lblSFX.BackColor = Color.Transparent;
+            pnlSettings.Controls.Add(lblSFX);
 
             chkSFX.Left = 205;
             chkSFX.Top = 45;
@@ -465,15 +465,15 @@ namespace Icy_Words
             Program.audio.SFXEnabled = chkSFX.Checked;
         }
 
-        private void sldVolume2_ValueChanged(object sender, EventArgs e)
+        private void sldVolume_ValueChanged(object sender, EventArgs e)
         {
-            if (GameVolume == sldVolume2.Value)
+            if (GameVolume == sldVolume.Value)
                 return;
 
             if (Debug.Enabled)
-                Debug.Update("MainMenu", "sldVolume2_ValueChanged", sldVolume2.Value.ToString());
+                Debug.Update("MainMenu", "sldVolume_ValueChanged", sldVolume.Value.ToString());
 
-            GameVolume = sldVolume2.Value;
+            GameVolume = sldVolume.Value;
             Application.DoEvents();
 
             Program.audio.SetVolume(GameVolume);
@@ -482,7 +482,7 @@ namespace Icy_Words
                 Program.audio.PlaySFX("Drip.wav");
 
             if (Debug.Enabled)
-                Debug.Update("MainMenu", "sldVolume2_ValueChanged", Program.audio.GetVolume().ToString());
+                Debug.Update("MainMenu", "sldVolume_ValueChanged", Program.audio.GetVolume().ToString());
         }
 
         private void CreateUpdateIcon()
@@ -852,7 +852,7 @@ namespace Icy_Words
             Downloading = true;
 
             using (Graphics pbGraphics = pbDownload.CreateGraphics())
-            using (Font pbFont = new Font(("Arial"), (8.25f), FontStyle.Regular))
+            using (Font pbFont = new Font("Arial", 8.25f, FontStyle.Regular))
                 pbGraphics.DrawString(""+0+"%", pbFont, System.Drawing.Brushes.White, new PointF(pbDownload.Width / 2 - 10, pbDownload.Height / 2 - 7));
 
             lblDownload.ForeColor = System.Drawing.Color.White;
@@ -1025,7 +1025,7 @@ namespace Icy_Words
             else
                 chkSFX.Checked = false;
 
-            sldVolume2.Value = Volume;
+            sldVolume.Value = Volume;
 
             switch (Difficulty)
             {
@@ -1074,7 +1074,7 @@ namespace Icy_Words
             if (chkSFX.Checked == true)
                 SFX = 1;
 
-            Program.fileop.SaveSettings(SFX, sldVolume2.Value, Difficulty);
+            Program.fileop.SaveSettings(SFX, sldVolume.Value, Difficulty);
             Program.fileop.Difficulty = Difficulty;
 
             if (Debug.Enabled)
@@ -1338,7 +1338,7 @@ namespace Icy_Words
             pbDownload.Value = pct;
 
             using (Graphics pbGraphics = pbDownload.CreateGraphics())
-            using (Font pbFont = new Font(("Arial"), (8.25f), FontStyle.Regular))
+            using (Font pbFont = new Font("Arial", 8.25f, FontStyle.Regular))
                 pbGraphics.DrawString(""+pct+"%", pbFont, System.Drawing.Brushes.White, new PointF(pbDownload.Width / 2 - 10, pbDownload.Height / 2 - 7));
             
             if (Debug.Enabled)

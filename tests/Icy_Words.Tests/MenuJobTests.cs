@@ -22,7 +22,7 @@ namespace Icy_Words.Tests
         {
             MainMenu menu = StartMenu();
             Click(menu, "Options");
-            Slider slider = Priv.Get<Slider>(menu, "sldVolume2");
+            Slider slider = Priv.Get<Slider>(menu, "sldVolume");
             int effects = EffectsPlayed();
 
             // a click in the middle of the slider
@@ -39,7 +39,7 @@ namespace Icy_Words.Tests
             menu.Dispose();
 
             MainMenu next = StartMenu();
-            Assert.Equal(volume, Priv.Get<Slider>(next, "sldVolume2").Value);
+            Assert.Equal(volume, Priv.Get<Slider>(next, "sldVolume").Value);
             Assert.Equal(volume, Program.audio.GetVolume());
             Assert.False(Priv.Get<CheckBox>(next, "chkSFX").Checked);
             Assert.Equal(0, Program.fileop.SFX);
