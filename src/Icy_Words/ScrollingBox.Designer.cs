@@ -16,14 +16,14 @@ namespace Icy_Words
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.timer1 = new System.Windows.Forms.Timer(this.components);
+            this.tmrScroll = new System.Windows.Forms.Timer(this.components);
             this.SuspendLayout();
             // 
-            // timer1
+            // tmrScroll
             // 
-            this.timer1.Enabled = true;
-            this.timer1.Interval = 50;
-            this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
+            this.tmrScroll.Enabled = true;
+            this.tmrScroll.Interval = 50;
+            this.tmrScroll.Tick += new System.EventHandler(this.tmrScroll_Tick);
             // 
             // ScrollingBox
             // 
@@ -35,6 +35,6 @@ namespace Icy_Words
             this.ResumeLayout(false);
         }
 
-        private System.Windows.Forms.Timer timer1;
+        private System.Windows.Forms.Timer tmrScroll;
     }
 }

@@ -40,7 +40,7 @@ namespace Icy_Words
             SetStyle(ControlStyles.AllPaintingInWmPaint, true);
             SetStyle(ControlStyles.DoubleBuffer, true);
 
-            timer1.Enabled = false;
+            tmrScroll.Enabled = false;
         }
 
         public void AddObject(char type)
@@ -134,8 +134,8 @@ namespace Icy_Words
                     picturebox[piccount] = new PictureBox();
                     picturebox[piccount].Image = Program.graphic.GetGraphic(text);
                     // Calculate the ratio
-                    rx = (float)this.Width / (float)picturebox[piccount].Image.Width;
-                    ry = (float)65 / (float)picturebox[piccount].Image.Height;
+                    rx = (float)this.Width / picturebox[piccount].Image.Width;
+                    ry = 65f / picturebox[piccount].Image.Height;
                     ratio = rx < ry ? rx : ry;
                     // Calculate the a new size using the ratio
                     newx = Convert.ToInt32(picturebox[piccount].Image.Width * ratio);
@@ -224,12 +224,12 @@ namespace Icy_Words
 
         public void Start()
         {
-            timer1.Enabled = true;
+            tmrScroll.Enabled = true;
         }
 
         public void Stop()
         {
-            timer1.Enabled = false;
+            tmrScroll.Enabled = false;
         }
 
         public void Reset()
@@ -284,7 +284,7 @@ namespace Icy_Words
             }
         }
 
-        private void timer1_Tick(object sender, EventArgs e)
+        private void tmrScroll_Tick(object sender, EventArgs e)
         {
             int picturebox_count = 0;
             int label_count = 0;

@@ -191,7 +191,7 @@ namespace Icy_Words.Tests
 
             // the line starts below the box and leaves it at the top after some 160 ticks
             for (int tick = 0; tick < 200; tick++)
-                Priv.Call(credits, "timer1_Tick", credits, EventArgs.Empty);
+                Priv.Call(credits, "tmrScroll_Tick", credits, EventArgs.Empty);
             Assert.True(line.Top > 0);
 
             credits.ClearObjects();
