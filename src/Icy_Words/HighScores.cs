@@ -127,13 +127,13 @@ namespace Icy_Words
 				{
 					case 0:
 						Title = new Font("Blocky Basic", 158f,
-										 FontStyle.Regular, GraphicsUnit.Point, ((Byte)(0)));
+										 FontStyle.Regular, GraphicsUnit.Point, 0);
 						myGraphics.DrawString("Easy", Title, Brushes.White, 75f,
 							125f);
 						break;
 					case 1:
 						Title = new Font("Blocky Basic", 158f,
-										 FontStyle.Regular, GraphicsUnit.Point, ((Byte)(0)));
+										 FontStyle.Regular, GraphicsUnit.Point, 0);
 						// The six-letter titles start at a negative x, while the four-letter ones
 						// start at 75.
 						myGraphics.DrawString("Normal", Title, Brushes.White, -20f,
@@ -141,13 +141,13 @@ namespace Icy_Words
 						break;
 					case 2:
 						Title = new Font("Blocky Basic", 158f,
-										 FontStyle.Regular, GraphicsUnit.Point, ((Byte)(0)));
+										 FontStyle.Regular, GraphicsUnit.Point, 0);
 						myGraphics.DrawString("Hard", Title, Brushes.White, 75f,
 							125f);
 						break;
 					case 3:
 						Title = new Font("Blocky Basic", 158f,
-										 FontStyle.Regular, GraphicsUnit.Point, ((Byte)(0)));
+										 FontStyle.Regular, GraphicsUnit.Point, 0);
 						myGraphics.DrawString("Insane", Title, Brushes.White, -41.25f,
 							125f);
 						break;
@@ -314,7 +314,7 @@ namespace Icy_Words
                 // Later rows and picture boxes keep whatever they already held.
                 if (HSWord[j] != null)
                 {
-                    RenderWord(HSWord[j].ToString(), picField[i]);
+                    RenderWord(HSWord[j], picField[i]);
                     i++;
 
                     lblField[fld].Text = HSUser[j];
@@ -324,7 +324,7 @@ namespace Icy_Words
                         lblField[fld + 1].Text = HSScore[j].ToString();
                     else
                         lblField[fld + 1].Text = "";
-                    lblField[fld + 2].Text = HSWord[j].ToString();
+                    lblField[fld + 2].Text = HSWord[j];
                     if (HSWordScore[j] > 0)
                         lblField[fld + 3].Text = HSWordScore[j].ToString();
                     else
@@ -378,8 +378,8 @@ namespace Icy_Words
             Text = " ";
 
 			lblField[0] = new Label();
-			lblField[0].Font = new Font("Blocky Basic", (float)32, FontStyle.Regular,
-				GraphicsUnit.Point, ((Byte)(0)));
+			lblField[0].Font = new Font("Blocky Basic", 32f, FontStyle.Regular,
+				GraphicsUnit.Point, 0);
 			lblField[0].ForeColor = Color.Black;
 			lblField[0].Left = 0;
 			lblField[0].Top = 5;
@@ -401,19 +401,19 @@ namespace Icy_Words
                 lblField[b] = new Label();
 
                 if (b > 4 && b < 9)
-                    lblField[b].Font = new Font("Blocky Basic", (float)16, FontStyle.Regular,
-                                 GraphicsUnit.Point, ((Byte)(0)));
+                    lblField[b].Font = new Font("Blocky Basic", 16f, FontStyle.Regular,
+                                 GraphicsUnit.Point, 0);
                 else if (b < 5)
-                    lblField[b].Font = new Font("Dunkin", (float)14, FontStyle.Regular,
-                        GraphicsUnit.Point, ((Byte)(0)));
+                    lblField[b].Font = new Font("Dunkin", 14f, FontStyle.Regular,
+                        GraphicsUnit.Point, 0);
                 else if (!Program.general.IsOdd(b) || b < 9 || x_Sep == 1)
-                    lblField[b].Font = new Font("Dunkin", (float)16, FontStyle.Regular,
-                        GraphicsUnit.Point, ((Byte)(0)));
+                    lblField[b].Font = new Font("Dunkin", 16f, FontStyle.Regular,
+                        GraphicsUnit.Point, 0);
                 else
                 {
                     picField[picbox] = new PictureBox();
-                    picField[picbox].Font = new Font("Blocky Basic", (float)18, FontStyle.Regular,
-                        GraphicsUnit.Point, ((Byte)(0)));
+                    picField[picbox].Font = new Font("Blocky Basic", 18f, FontStyle.Regular,
+                        GraphicsUnit.Point, 0);
                     picField[picbox].ForeColor = Color.Black;
                     picField[picbox].AutoSize = false;
                     // The first box is on row 3 (b 11), before y_Sep is lowered by 10 at b 12, so
