@@ -995,8 +995,7 @@ namespace Icy_Words
         {
             if (Debug.Enabled) { Debug.Update("WordEditor", "SaveChanges"); }
 
-            // Inside this method, lstWords names this local builder, not the list box.
-            StringBuilder lstWords = new StringBuilder();
+            StringBuilder words = new StringBuilder();
             DataTable dt = new DataTable();
             int count = 0;
             int total = 0;
@@ -1011,7 +1010,7 @@ namespace Icy_Words
                 // letters, with nothing written between the blocks.
                 for (int i = 0; i < 4; i++)
                 {
-                    lstWords.Clear();
+                    words.Clear();
                     if (i == 0) { dt = ThreeLetter; }
                     if (i == 1) { dt = FourLetter; }
                     if (i == 2) { dt = FiveLetter; }
@@ -1026,14 +1025,14 @@ namespace Icy_Words
                         // give "CAT,DOG", and an empty table gives an empty string.
                         if (j + 1 == count)
                         {
-                            lstWords.Append(dt.Rows[j]["Words"].ToString());
+                            words.Append(dt.Rows[j]["Words"].ToString());
                         }
                         else
                         {
-                            lstWords.Append(dt.Rows[j]["Words"].ToString() + ",");
+                            words.Append(dt.Rows[j]["Words"].ToString() + ",");
                         }
                     }
-                    SetWordsFile.Write(Program.security.encrypt(lstWords.ToString()));
+                    SetWordsFile.Write(Program.security.encrypt(words.ToString()));
                 }
             }
             // The count is cleared once the file is closed, so Cancel no longer asks to save.
@@ -1234,7 +1233,7 @@ namespace Icy_Words
                                                         // The row counts are taken before the tables are
                                                         // cleared, and they are added even if clearing
                                                         // fails.
-                                                        WordsDeleted += ThreeLetter.Rows.Count + FourLetter.Rows.Count + FiveLetter.Rows.Count + SixLetter.Rows.Count; ;
+                                                        WordsDeleted += ThreeLetter.Rows.Count + FourLetter.Rows.Count + FiveLetter.Rows.Count + SixLetter.Rows.Count;
                                                         if (RemoveAllRecords() == false)
                                                         {
                                                             WordsSkipped++;
