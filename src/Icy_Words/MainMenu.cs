@@ -548,11 +548,7 @@ namespace Icy_Words
 
         private void lblWebsite_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            ProcessStartInfo startInfo = new ProcessStartInfo(lblWebsite.Text);
-            // Mono looks for a file of the address's name; xdg-open hands it to the desktop's browser
-            if (Type.GetType("Mono.Runtime") != null)
-                startInfo = new ProcessStartInfo("xdg-open", lblWebsite.Text);
-            Process.Start(startInfo);
+            Program.general.OpenAddress(lblWebsite.Text);
         }
 
         private void CheckForSavedGame()

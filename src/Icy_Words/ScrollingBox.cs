@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Diagnostics;
 
 namespace Icy_Words
 {
@@ -179,12 +178,7 @@ namespace Icy_Words
         {
             LinkLabel link = sender as LinkLabel; 
 
-            ProcessStartInfo sInfo = new ProcessStartInfo(linklabel[Convert.ToInt32(link.Tag)].Text);
-            // Mono looks for a file of the address's name; xdg-open hands it to the desktop's browser
-            if (Type.GetType("Mono.Runtime") != null)
-                sInfo = new ProcessStartInfo("xdg-open", sInfo.FileName);
-
-            Process.Start(sInfo);
+            Program.general.OpenAddress(linklabel[Convert.ToInt32(link.Tag)].Text);
         }
 
         public void ClearObjects()

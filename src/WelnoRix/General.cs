@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -10,6 +11,7 @@ namespace WelnoRix
     // Find the resource and save folders
     // Tell odd numbers
     // Ask the player for a line of text
+    // Open a web address in the desktop's browser
     //
     //----------------------------------------------------------
 
@@ -38,6 +40,15 @@ namespace WelnoRix
         public bool IsOdd(int value)
         {
             return value % 2 != 0;
+        }
+
+        public void OpenAddress(string address)
+        {
+            ProcessStartInfo startInfo = new ProcessStartInfo(address);
+            // Mono looks for a file of the address's name; xdg-open hands it to the desktop's browser
+            if (Type.GetType("Mono.Runtime") != null)
+                startInfo = new ProcessStartInfo("xdg-open", address);
+            Process.Start(startInfo);
         }
 
         public DialogResult InputBox(string title, string prompt, ref string value)
